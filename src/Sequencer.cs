@@ -189,6 +189,7 @@ namespace SkullSequencer
             position = Position;
             rotation = Rotation;
        }
+        public GridEvent() { }
     }
 
     public class JoystickRange
