@@ -269,8 +269,8 @@ namespace SkullSequencer
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.TranslateTransform(m_preview.Width / 2, m_preview.Height / 2);
             g.RotateTransform((float)m_settings.GetCurrentRotateAngle(Axes.Tilt));
-            float x = (float)m_settings.GetCurrentRotateAngle(Axes.Rotate);
-            float y = (float)m_settings.GetCurrentRotateAngle(Axes.Nod);
+            float x = (float)m_settings.GetCurrentRotateAngle(Axes.Rotate) / 2;
+            float y = (float)m_settings.GetCurrentRotateAngle(Axes.Nod) / 2;
             float jaw = (float)m_settings.GetCurrentRotateAngle(Axes.Jaw);
             g.FillEllipse(Brushes.WhiteSmoke, -70, -80, 140, 130);
             g.FillRectangle(Brushes.WhiteSmoke, -40, 30 + jaw, 80, 35);
@@ -281,11 +281,12 @@ namespace SkullSequencer
 
         private void OkClick(object sender, EventArgs e)
         {
-            m_dataNode.InnerXml = "";
-            using (XmlWriter writer = m_dataNode.CreateNavigator().AppendChild())
+            XmlDocument saved = new XmlDocument();
+            using (XmlWriter writer = saved.CreateNavigator().AppendChild())
             {
                 m_serializer.Serialize(writer, m_settings);
             }
+            m_dataNode.InnerXml = saved.DocumentElement.OuterXml;
             foreach (Axes axis in Enum.GetValues(typeof(Axes)))
             {
                 for (int period = 0; period < m_sequence.TotalEventPeriods; period++)
