@@ -7,8 +7,7 @@ using Vixen;
 
 namespace Example
 {
-    // Does the Vixen host's part: a sequence of 4 channels, 100 ms periods and 10 s of audio, the add-in's
-    // data node kept in data.xml.
+    // Does the Vixen host's part, with the add-in's data node kept in data.xml
     internal static class Program
     {
         [STAThread]

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
@@ -55,7 +54,6 @@ namespace SkullSequencer
 
             Text = "Skull Sequencer";
             ClientSize = new Size(720, 440);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
 
             // profiles
             m_profileCombo.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -109,10 +107,8 @@ namespace SkullSequencer
             AddButton("pauseButton", "Pause", 420, 215, PauseClick);
             AddButton("stopButton", "Stop", 510, 215, StopClick);
             AddControl(m_statusLabel, "statusLabel", "", 240, 250, 300);
-            AcceptButton = AddButton("okButton", "OK", 540, 405, OkClick);
-            CancelButton = AddButton("cancelButton", "Cancel", 630, 405, null);
-            ((Button)AcceptButton).DialogResult = DialogResult.OK;
-            ((Button)CancelButton).DialogResult = DialogResult.Cancel;
+            AddButton("okButton", "OK", 540, 405, OkClick).DialogResult = DialogResult.OK;
+            AddButton("cancelButton", "Cancel", 630, 405, null).DialogResult = DialogResult.Cancel;
             FormClosed += DialogClosed;
 
             m_fmod = fmod.GetInstance(sequence.AudioDeviceIndex);
@@ -251,7 +247,7 @@ namespace SkullSequencer
                 }
                 else
                 {
-                    GridEvent recorded = m_settings.GetCurrentGridEvents().LastOrDefault(g => g.axis == axis && g.position == m_position);
+                    GridEvent recorded = m_settings.GetCurrentGridEvents().FindLast(g => g.axis == axis && g.position == m_position);
                     if (recorded != null)
                     {
                         setting.SetRotation(recorded.rotation);

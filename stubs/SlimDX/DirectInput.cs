@@ -1,5 +1,5 @@
-// Stand-in for SlimDX DirectInput, which no registry serves for this machine: only the members that Skull
-// Sequencer calls. It presents one game controller, "Stand-in Joystick", whose axes a test moves.
+// Stand-in for SlimDX DirectInput, which no registry serves here: only the members Skull Sequencer calls,
+// on one game controller, "Stand-in Joystick", whose axes a test moves.
 using System;
 using System.Collections.Generic;
 
@@ -25,19 +25,19 @@ namespace SlimDX.DirectInput
 
     public class DeviceInstance
     {
-        public Guid InstanceGuid { get; internal set; }
+        public Guid InstanceGuid;
     }
 
     public class DeviceObjectInstance
     {
-        public ObjectDeviceType ObjectType { get; internal set; }
-        public string Name { get; internal set; }
-        public int Usage { get; internal set; }
+        public ObjectDeviceType ObjectType;
+        public string Name;
+        public int Usage;
     }
 
     public class DeviceProperties
     {
-        public string ProductName { get; internal set; }
+        public string ProductName = "Stand-in Joystick";
     }
 
     public class ObjectProperties
@@ -56,14 +56,13 @@ namespace SlimDX.DirectInput
     {
         /// <summary>False detaches the controller: GetDevices then finds none.</summary>
         public static bool Attached = true;
-        internal static readonly Guid ControllerGuid = Guid.NewGuid();
 
         public IList<DeviceInstance> GetDevices(DeviceClass deviceClass, DeviceEnumerationFlags flags)
         {
             List<DeviceInstance> devices = new List<DeviceInstance>();
             if (Attached)
             {
-                devices.Add(new DeviceInstance { InstanceGuid = ControllerGuid });
+                devices.Add(new DeviceInstance { InstanceGuid = Guid.Empty });
             }
             return devices;
         }
@@ -94,6 +93,7 @@ namespace SlimDX.DirectInput
         private readonly List<DeviceObjectInstance> m_objects = new List<DeviceObjectInstance>();
         private readonly Dictionary<int, ObjectProperties> m_properties = new Dictionary<int, ObjectProperties>();
         private readonly JoystickState m_state = new JoystickState();
+        public readonly DeviceProperties Properties = new DeviceProperties();
 
         /// <summary>Moves the axis of this usage to a position from -1 to 1 (0 is its centre).</summary>
         public static void Move(int usage, double position)
@@ -103,18 +103,11 @@ namespace SlimDX.DirectInput
 
         public Joystick(DirectInput directInput, Guid instanceGuid)
         {
-            if (!DirectInput.Attached || instanceGuid != DirectInput.ControllerGuid)
-            {
-                throw new InvalidOperationException("Device not attached.");
-            }
-            Properties = new DeviceProperties { ProductName = "Stand-in Joystick" };
             AddObject("X Axis", 48, ObjectDeviceType.AbsoluteAxis);
             AddObject("Y Axis", 49, ObjectDeviceType.AbsoluteAxis);
             AddObject("Slider", 54, ObjectDeviceType.AbsoluteAxis);
             AddObject("Button 0", 1, ObjectDeviceType.PushButton);
         }
-
-        public DeviceProperties Properties { get; private set; }
 
         private void AddObject(string name, int usage, ObjectDeviceType type)
         {

@@ -1,5 +1,5 @@
-// Stand-in for the Vixen 2 host's types, which no registry serves: only the members that Skull Sequencer
-// calls. Its fmod sends no sound; it keeps the time of the sound it plays.
+// Stand-in for the Vixen 2 host's types, which no registry serves: only the members Skull Sequencer calls.
+// Its fmod sends no sound; it keeps the time of the sound it plays.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -54,16 +54,12 @@ namespace Vixen
 
     public static class Paths
     {
-        public static string AudioPath
-        {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Audio"); }
-        }
+        public static readonly string AudioPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Audio");
     }
 
     public class SoundChannel
     {
         internal readonly Stopwatch Clock = new Stopwatch();
-        private bool m_paused;
 
         public uint Position
         {
@@ -72,10 +68,9 @@ namespace Vixen
 
         public bool Paused
         {
-            get { return m_paused; }
+            get { return !Clock.IsRunning; }
             set
             {
-                m_paused = value;
                 if (value)
                 {
                     Clock.Stop();
@@ -102,7 +97,6 @@ namespace Vixen
 
         public void Play(SoundChannel channel)
         {
-            channel.Paused = false;
             channel.Clock.Restart();
         }
 
