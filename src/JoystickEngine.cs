@@ -120,10 +120,8 @@ namespace SkullSequencer
             return sa.ToArray();
         }
 
-        public void SetRange(int Min, int Max)
+        public void SetRange(int min, int max)
         {
-            int min = Min;
-            int max = Max;
             foreach (DeviceObjectInstance doi in m_device.GetObjects())
             {
                 if ((doi.ObjectType & (ObjectDeviceType.RelativeAxis | ObjectDeviceType.AbsoluteAxis)) != 0)

@@ -123,8 +123,7 @@ namespace SkullSequencer
             ControlEnable = false;
             RotateAngle = 0.0;
         }
-        public byte CalcEvent(double RotateValue) {
-            double rotation = RotateValue;
+        public byte CalcEvent(double rotation) {
             if (Name == Axes.Nod.ToString() || Name == Axes.Jaw.ToString())
             {
                 rotation = -rotation;
@@ -133,18 +132,17 @@ namespace SkullSequencer
             if (rotation >= SkullCenter)
             {
                 double Percent = rotation / (SkullPos - SkullCenter);   // what percentage is our rotation of the skull range determined by event center and pos
-                double delta = ((EventPos - EventCenter)) * Percent;    // based on the percent determine how much of the events were changes by
+                double delta = (EventPos - EventCenter) * Percent;      // based on the percent determine how much of the events were changes by
                 return (byte)((int)delta + EventCenter);                // return value after calc
             }
             else
             {
                 double Percent = rotation / (SkullNeg - SkullCenter);   // what percentage is our rotation of the skull range determined by event neg and center
-                double delta = ((EventNeg - EventCenter)) * Percent;    // based on the percent determine how much of the events were changes by
+                double delta = (EventNeg - EventCenter) * Percent;      // based on the percent determine how much of the events were changes by
                 return (byte)((int)delta + EventCenter);                // return value after calc
             }
         }
-        public void SetRotation(double Rotation) {
-            double angle = Rotation;
+        public void SetRotation(double angle) {
             if (Name == Axes.Jaw.ToString())
             {
                 if (angle <= -SkullNeg && angle >= SkullCenter)
@@ -249,8 +247,7 @@ namespace SkullSequencer
         }
 
         public string GetCurrentAxisControl(Axes axis) {
-            Axes ax = axis;
-            return Profiles[ProfileIndex].AxisSetting[(int)ax].axisControl;
+            return Profiles[ProfileIndex].AxisSetting[(int)axis].axisControl;
         }
         public Setting GetCurrentAxisSetting(Axes axis)
         {
